@@ -1,0 +1,21 @@
+using System.Reflection;
+using System.Security;
+using System.Security.Permissions;
+using System.Runtime.CompilerServices;
+
+namespace Cyredor
+{
+    // Summary:
+    //     Represents the CyredorDLL CVersionBlock.h header
+    //     This class allows the user to obtain the version number and build string from the VersionResource
+    [SecurityPermissionAttribute(SecurityAction.LinkDemand, UnmanagedCode = true), DefaultMember("Item")]
+    public sealed class VersionBlock
+    {
+        /// <summary>
+        /// Default constructor only supplied here to show up in documentation
+        /// </summary>
+        private VersionBlock()
+        {   
+        }
+    }
+};

@@ -1,0 +1,20 @@
+using CSMNative;
+
+namespace Pellenex.CadStandards
+{
+    public partial class AutotextDefinitions : DefinitionFile
+    {
+        public static unsafe AutotextDefinitions Create(CSM.INI.CAutotextDefinitions* definitions)
+        {
+            unsafe
+            {
+                return new AutotextDefinitions(new string((char*)definitions->m_Path));
+            }
+        }
+
+        unsafe private CSM.INI.CAutotextDefinitions* getWrapper()
+        {
+            return (CSM.INI.CAutotextDefinitions*)this.Wrapper;
+        }
+    }
+}
