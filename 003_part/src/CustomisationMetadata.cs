@@ -70,7 +70,7 @@ namespace Pellenex.DocumentCustomisations
             if (cache.ContainsKey(fileName))
             {
                 DateTime lastWriteTime = File.GetLastWriteTimeUtc(fileName);
-                rebuildFromFile = lastWriteTime > cache[fileName].LastModified;
+                rebuildFromFile = lastWriteTime > cache[fileName].LastModified || !File.Exists(fileName);
                 if (rebuildFromFile)
                 {
                     cache.Remove(fileName);

@@ -36,6 +36,21 @@ namespace Cyredor
             this.DisposeUnmanaged();
         }
 
+        /// <summary>
+        /// Checks for a time bomb: the user variable TimeBomb of the default application.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">a time bomb exists</exception>
+        public TimeBomb()
+        {
+            if (!string.IsNullOrEmpty(Registry.UserVariables.Read("TimeBomb")))
+                throw new InvalidOperationException("A time bomb exists for " + Registry.UserVariables.DefaultApplicationName);
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
         private unsafe CTimeBomb* m_pWrap;
     }
 };

@@ -17,5 +17,21 @@ namespace Cyredor
         private VersionBlock()
         {   
         }
+
+        /// <summary>
+        /// The company of the started application's assembly.
+        /// </summary>
+        public static string CompanyName
+        {
+            get { return StartupController.Assembly.GetCustomAttribute<AssemblyCompanyAttribute>().Company; }
+        }
+
+        /// <summary>
+        /// The product of the started application's assembly.
+        /// </summary>
+        public static string ProductName
+        {
+            get { return StartupController.Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product; }
+        }
     }
 };

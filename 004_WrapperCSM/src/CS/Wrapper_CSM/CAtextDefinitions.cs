@@ -4,6 +4,14 @@ namespace Pellenex.CadStandards
 {
     public partial class AutotextDefinitions : DefinitionFile
     {
+        /// <summary>
+        /// Reads an autotext definitions file.
+        /// </summary>
+        /// <param name="path">the autotext definitions file</param>
+        public AutotextDefinitions(string path) : base(path)
+        {
+        }
+
         public static unsafe AutotextDefinitions Create(CSM.INI.CAutotextDefinitions* definitions)
         {
             unsafe

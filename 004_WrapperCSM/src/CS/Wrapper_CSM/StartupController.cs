@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using CSMNative;
+using ModuleShutdown;
 using System.Reflection;
 using System.Security;
 using System.Security.Permissions;
@@ -21,6 +23,43 @@ namespace Pellenex.CadStandards
         {
             this.Initialise(application, assembly);
         }
+
+        /// <summary>
+        /// The standard support folder: the folder of the started application's assembly.
+        /// </summary>
+        internal static string SupportFolder
+        {
+            get { return m_supportFolder; }
+        }
+
+        private unsafe void Initialise(string application, Assembly assembly)
+        {
+            if (m_References == 0)
+            {
+                m_CyredorStartupController = new global::Cyredor.StartupController(application, assembly);
+                m_assemblyModule = (HINSTANCE__*)Marshal.GetHINSTANCE(assembly.ManifestModule).ToPointer();
+                m_supportFolder = Path.GetDirectoryName(assembly.Location);
+                ModuleUninitializer._ModuleUninitializer.AddHandler(delegate { this.Release(); });
+            }
+            ++m_References;
+        }
+
+        private unsafe void Unload()
+        {
+            if (m_References == 0)
+            {
+                return;
+            }
+            if (--m_References == 0)
+            {
+                m_CyredorStartupController.Dispose();
+                m_CyredorStartupController = null;
+                m_assemblyModule = null;
+                m_supportFolder = null;
+            }
+        }
+
+        private static string m_supportFolder;
 
         private void Release()
         {

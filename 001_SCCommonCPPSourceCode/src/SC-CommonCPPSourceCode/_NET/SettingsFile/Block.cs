@@ -78,6 +78,99 @@ namespace Cyredor.SettingsFile
             this.DisposeUnmanaged();
         }
 
+        private Block(string blockName, string description, string paperSize, string referenceFrame,
+                      string mockBorder, string revisionBlock, string inputSource)
+        {
+            m_blockName = blockName;
+            m_description = description;
+            m_paperSize = paperSize;
+            m_referenceFrame = referenceFrame;
+            m_mockBorder = mockBorder;
+            m_revisionBlock = revisionBlock;
+            m_inputSource = inputSource;
+        }
+
+        /// <summary>
+        /// The name of the title block.
+        /// </summary>
+        public string BlockName
+        {
+            get { return m_blockName; }
+        }
+
+        /// <summary>
+        /// The description of the title block.
+        /// </summary>
+        public string Description
+        {
+            get { return m_description; }
+        }
+
+        /// <summary>
+        /// The paper size of the title block.
+        /// </summary>
+        public string PaperSize
+        {
+            get { return m_paperSize; }
+        }
+
+        /// <summary>
+        /// The reference frame of the title block.
+        /// </summary>
+        public string ReferenceFrame
+        {
+            get { return m_referenceFrame; }
+        }
+
+        /// <summary>
+        /// The mock border of the title block.
+        /// </summary>
+        public string MockBorder
+        {
+            get { return m_mockBorder; }
+        }
+
+        /// <summary>
+        /// The revision block of the title block.
+        /// </summary>
+        public string RevisionBlock
+        {
+            get { return m_revisionBlock; }
+        }
+
+        /// <summary>
+        /// The input source of the title block.
+        /// </summary>
+        public string InputSource
+        {
+            get { return m_inputSource; }
+        }
+
+        [SpecialName]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool op_Equality(Block comparedTo)
+        {
+            return this.BlockName == comparedTo.BlockName &&
+                   this.Description == comparedTo.Description &&
+                   this.PaperSize == comparedTo.PaperSize &&
+                   this.ReferenceFrame == comparedTo.ReferenceFrame &&
+                   this.MockBorder == comparedTo.MockBorder &&
+                   this.RevisionBlock == comparedTo.RevisionBlock &&
+                   this.InputSource == comparedTo.InputSource;
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private string m_blockName;
+        private string m_description;
+        private string m_paperSize;
+        private string m_referenceFrame;
+        private string m_mockBorder;
+        private string m_revisionBlock;
+        private string m_inputSource;
         private unsafe CSettingsFile.CTitleBlockMapping.CBlocks* m_pWrap;
     }
 };

@@ -53,6 +53,51 @@ namespace Cyredor.SettingsFile
             this.DisposeUnmanaged();
         }
 
+        /// <summary>
+        /// Creates a parse validation found at a line of a settings file.
+        /// </summary>
+        /// <param name="parseValidationType">what was found</param>
+        /// <param name="lineNumber">the number of the line, from 1</param>
+        /// <param name="line">the text of the line</param>
+        internal ParseValidation(ParseValidationType parseValidationType, int lineNumber, string line)
+        {
+            m_parseValidationType = parseValidationType;
+            m_lineNumber = lineNumber;
+            m_line = line;
+        }
+
+        /// <summary>
+        /// What was found.
+        /// </summary>
+        public ParseValidationType ParseValidationType
+        {
+            get { return m_parseValidationType; }
+        }
+
+        /// <summary>
+        /// The number of the line where it was found, from 1.
+        /// </summary>
+        public int LineNumber
+        {
+            get { return m_lineNumber; }
+        }
+
+        /// <summary>
+        /// The text of the line where it was found.
+        /// </summary>
+        public string Line
+        {
+            get { return m_line; }
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private ParseValidationType m_parseValidationType;
+        private int m_lineNumber;
+        private string m_line;
         private unsafe CParseValidation* m_pWrap;
     }
 };

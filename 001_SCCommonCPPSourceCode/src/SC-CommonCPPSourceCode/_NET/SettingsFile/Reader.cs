@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
@@ -34,6 +35,29 @@ namespace Cyredor.SettingsFile
             GC.SuppressFinalize(this);
         }
 
+        /// <summary>
+        /// Reads a settings file.
+        /// </summary>
+        /// <param name="fileName">the settings file</param>
+        public Reader(string fileName)
+        {
+            m_sections = new Sections(File.ReadAllLines(fileName));
+        }
+
+        /// <summary>
+        /// The sections of the settings file.
+        /// </summary>
+        public Sections Sections
+        {
+            get { return m_sections; }
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private Sections m_sections;
         private unsafe CSettingsFile* m_pWrap;
     }
 };

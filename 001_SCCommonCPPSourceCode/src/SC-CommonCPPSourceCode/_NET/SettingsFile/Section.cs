@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
@@ -62,6 +65,57 @@ namespace Cyredor.SettingsFile
             this.DisposeUnmanaged();
         }
 
+        /// <summary>
+        /// Creates a section occurrence as read from a settings file.
+        /// </summary>
+        /// <param name="lines">its lines, in file order</param>
+        /// <param name="comments">its comments, in file order</param>
+        internal Section(List<string> lines, List<string> comments)
+        {
+            m_lines = lines.AsReadOnly();
+            m_comments = comments.AsReadOnly();
+        }
+
+        /// <summary>
+        /// The lines of this section occurrence, in file order.
+        /// </summary>
+        public ReadOnlyCollection<string> Lines
+        {
+            get { return m_lines; }
+        }
+
+        /// <summary>
+        /// The comments of this section occurrence, in file order.
+        /// </summary>
+        public ReadOnlyCollection<string> Comments
+        {
+            get { return m_comments; }
+        }
+
+        /// <summary>
+        /// Whether this section occurrence was changed since it was read; a section as read is not.
+        /// </summary>
+        public bool Dirty
+        {
+            get { return false; }
+        }
+
+        [SpecialName]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool op_Equality(Section section)
+        {
+            return this.Lines.SequenceEqual(section.Lines) &&
+                   this.Comments.SequenceEqual(section.Comments) &&
+                   this.Dirty == section.Dirty;
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private ReadOnlyCollection<string> m_lines;
+        private ReadOnlyCollection<string> m_comments;
         private unsafe CSection* m_pWrap;
     }
 };

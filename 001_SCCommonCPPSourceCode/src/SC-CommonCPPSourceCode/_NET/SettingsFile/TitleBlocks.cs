@@ -111,6 +111,125 @@ namespace Cyredor.SettingsFile
             this.DisposeUnmanaged();
         }
 
+        private TitleBlocks(ReadOnlyCollection<Block> availableBlocks, SortedDictionary<String, String> availableAttributes,
+                            string locationPath, string issueFormat, string category, string layer, bool copyAll, bool keepPen)
+        {
+            m_availableBlocks = availableBlocks;
+            m_availableAttributes = availableAttributes;
+            m_locationPath = locationPath;
+            m_issueFormat = issueFormat;
+            m_category = category;
+            m_layer = layer;
+            m_copyAll = copyAll;
+            m_keepPen = keepPen;
+        }
+
+        /// <summary>
+        /// The title blocks of the mapping.
+        /// </summary>
+        public ReadOnlyCollection<Block> AvailableBlocks
+        {
+            get { return m_availableBlocks; }
+        }
+
+        /// <summary>
+        /// The attribute mappings, by attribute name.
+        /// </summary>
+        public SortedDictionary<String, String> AvailableAttributes
+        {
+            get { return m_availableAttributes; }
+        }
+
+        /// <summary>
+        /// The incoming address.
+        /// </summary>
+        public string LocationPath
+        {
+            get { return m_locationPath; }
+        }
+
+        /// <summary>
+        /// The incoming number.
+        /// </summary>
+        public string IssueFormat
+        {
+            get { return m_issueFormat; }
+        }
+
+        /// <summary>
+        /// The incoming category.
+        /// </summary>
+        public string Category
+        {
+            get { return m_category; }
+        }
+
+        /// <summary>
+        /// The incoming layer.
+        /// </summary>
+        public string Layer
+        {
+            get { return m_layer; }
+        }
+
+        /// <summary>
+        /// Whether everything is copied.
+        /// </summary>
+        public bool CopyAll
+        {
+            get { return m_copyAll; }
+        }
+
+        /// <summary>
+        /// Whether the pen is kept.
+        /// </summary>
+        public bool KeepPen
+        {
+            get { return m_keepPen; }
+        }
+
+        [SpecialName]
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool op_Equality(TitleBlocks comparedTo)
+        {
+            return this.AvailableBlocks.SequenceEqual(comparedTo.AvailableBlocks) &&
+                   this.AvailableAttributes.SequenceEqual(comparedTo.AvailableAttributes) &&
+                   this.LocationPath == comparedTo.LocationPath &&
+                   this.IssueFormat == comparedTo.IssueFormat &&
+                   this.Category == comparedTo.Category &&
+                   this.Layer == comparedTo.Layer &&
+                   this.CopyAll == comparedTo.CopyAll &&
+                   this.KeepPen == comparedTo.KeepPen;
+        }
+
+        /// <summary>
+        /// Builds the attribute mappings from a native array of name/value string pairs.
+        /// </summary>
+        /// <param name="attributesList">CTitleBlockMapping attributes</param>
+        /// <returns>The attribute values by attribute name</returns>
+        private static unsafe SortedDictionary<String, String> BuildAttributes(std.at* attributesList)
+        {
+            SortedDictionary<String, String> attributes = new SortedDictionary<String, String>();
+            for (char** pair = (char**)attributesList->start; pair < (char**)attributesList->end; pair += 2)
+            {
+                attributes.Add(new string(Module1.rhstring(pair[0])), new string(Module1.rhstring(pair[1])));
+            }
+            return attributes;
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private ReadOnlyCollection<Block> m_availableBlocks;
+        private SortedDictionary<String, String> m_availableAttributes;
+        private string m_locationPath;
+        private string m_issueFormat;
+        private string m_category;
+        private string m_layer;
+        private bool m_copyAll;
+        private bool m_keepPen;
         private unsafe CSettingsFile.CTitleBlockMapping* m_pWrap;
     }
 };

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
@@ -277,6 +278,59 @@ namespace Cyredor.SettingsFile
             this.DisposeUnmanaged();
         }
 
+        /// <summary>
+        /// Creates the validation of a parse validation: an empty section is a warning, anything else an error.
+        /// </summary>
+        /// <param name="parseValidation">the parse validation</param>
+        public Validation(ParseValidation parseValidation)
+        {
+            bool emptySection = parseValidation.ParseValidationType == ParseValidationType.kEmptySection;
+            m_validationType = emptySection ? ValidationType.kEmptySectionOccurrence : ValidationType.kUnknown;
+            m_validationLevel = emptySection ? ValidationLevel.kWarning : ValidationLevel.kError;
+            m_message = String.Format(CultureInfo.InvariantCulture, "{0} at line {1}: {2}",
+                                      parseValidation.ParseValidationType, parseValidation.LineNumber, parseValidation.Line);
+        }
+
+        /// <summary>
+        /// The type of this validation.
+        /// </summary>
+        public ValidationType ValidationType
+        {
+            get { return m_validationType; }
+        }
+
+        /// <summary>
+        /// The application this validation occurred for.
+        /// </summary>
+        public ValidationApplication ValidationApplication
+        {
+            get { return ValidationApplication.kAll; }
+        }
+
+        /// <summary>
+        /// The level of this validation.
+        /// </summary>
+        public ValidationLevel ValidationLevel
+        {
+            get { return m_validationLevel; }
+        }
+
+        /// <summary>
+        /// The message of this validation, naming the line where it was found.
+        /// </summary>
+        public string Message
+        {
+            get { return m_message; }
+        }
+
+        private unsafe void DisposeUnmanaged()
+        {
+            m_pWrap = null;
+        }
+
+        private ValidationType m_validationType;
+        private ValidationLevel m_validationLevel;
+        private string m_message;
         private unsafe CValidation* m_pWrap;
     }
 };
