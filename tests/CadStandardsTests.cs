@@ -138,6 +138,7 @@ namespace Pellenex.Tests
 
             Assert.Equal(application, UserVariables.DefaultApplicationName);
             first.Dispose();
+            first.Dispose();
             Assert.Equal(application, UserVariables.DefaultApplicationName);
             second.Dispose();
             Assert.Equal(string.Empty, UserVariables.DefaultApplicationName);

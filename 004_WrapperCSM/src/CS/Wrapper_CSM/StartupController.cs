@@ -46,10 +46,11 @@ namespace Pellenex.CadStandards
 
         private unsafe void Unload()
         {
-            if (m_References == 0)
+            if (m_References == 0 || m_released)
             {
                 return;
             }
+            m_released = true;
             if (--m_References == 0)
             {
                 m_CyredorStartupController.Dispose();
@@ -60,6 +61,7 @@ namespace Pellenex.CadStandards
         }
 
         private static string m_supportFolder;
+        private bool m_released;
 
         private void Release()
         {
