@@ -46,7 +46,7 @@ namespace Pellenex.CadStandards
 
         private unsafe void Unload()
         {
-            if (m_References == 0 || m_released)
+            if (m_released)
             {
                 return;
             }
