@@ -11,8 +11,8 @@ namespace Cyredor
         /// </summary>
         public unsafe struct CTitleBlockMapping
         {
-            public std.at* blocks;
-            public std.at* attributes;
+            public std.vector* blocks;
+            public std.vector* attributes;
             public char* incomingaddress;
             public char* incomingnumber;
             public char* incomingcategory;
@@ -66,10 +66,10 @@ namespace Cyredor
 namespace Cyredor.std
 {
     /// <summary>
-    /// A native array, bounded by the bytes at its start and its end.
-    /// The title block attributes are such an array of name/value string pairs.
+    /// A native vector, bounded by the bytes at its start and its end.
+    /// The title block attributes are such a vector of name/value string pairs.
     /// </summary>
-    public unsafe struct at
+    public unsafe struct vector
     {
         public byte* start;
         public byte* end;

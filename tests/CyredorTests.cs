@@ -90,8 +90,8 @@ namespace Pellenex.Tests
             attributes[1] = Native("DRAWN_BY");
             attributes[2] = Native("CHECKED");
             attributes[3] = Native("CHECKED_BY");
-            Cyredor.std.at blockArray = new Cyredor.std.at { start = (byte*)blocks, end = (byte*)(blocks + blockCount) };
-            Cyredor.std.at attributeArray = new Cyredor.std.at { start = (byte*)attributes, end = (byte*)(attributes + 4) };
+            Cyredor.std.vector blockArray = new Cyredor.std.vector { start = (byte*)blocks, end = (byte*)(blocks + blockCount) };
+            Cyredor.std.vector attributeArray = new Cyredor.std.vector { start = (byte*)attributes, end = (byte*)(attributes + 4) };
             CSettingsFile.CTitleBlockMapping mapping = new CSettingsFile.CTitleBlockMapping
             {
                 blocks = &blockArray,

@@ -69,9 +69,9 @@ namespace Cyredor.SettingsFile
         /// </summary>
         /// <param name="blocksList">CTitleBlockMapping::CBlocks item</param>
         /// <returns>A readonly collection of Block objects</returns>
-        private static unsafe ReadOnlyCollection<Block> BuildBlocks(std.at* blocksList)
+        private static unsafe ReadOnlyCollection<Block> BuildBlocks(std.vector* blocksList)
         {
-            List<Block> l = new List<Block>((int)(blocksList->end - blocksList->start) / sizeof(CSettingsFile.CTitleBlockMapping.CBlocks));
+            List<Block> blocks = new List<Block>((int)(blocksList->end - blocksList->start) / sizeof(CSettingsFile.CTitleBlockMapping.CBlocks));
                         
             uint i = 0;
            
@@ -81,14 +81,14 @@ namespace Cyredor.SettingsFile
 
                 do
                 {
-                    l.Add(Block.Build(vec_iter));
+                    blocks.Add(Block.Build(vec_iter));
 
                     ++vec_iter;
                     ++i;
                 }
                 while (i != ((uint)(blocksList->end - blocksList->start) / sizeof(CSettingsFile.CTitleBlockMapping.CBlocks)));
             }
-            return new ReadOnlyCollection<Block>(l);
+            return new ReadOnlyCollection<Block>(blocks);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -207,7 +207,7 @@ namespace Cyredor.SettingsFile
         /// </summary>
         /// <param name="attributesList">CTitleBlockMapping attributes</param>
         /// <returns>The attribute values by attribute name</returns>
-        private static unsafe SortedDictionary<String, String> BuildAttributes(std.at* attributesList)
+        private static unsafe SortedDictionary<String, String> BuildAttributes(std.vector* attributesList)
         {
             SortedDictionary<String, String> attributes = new SortedDictionary<String, String>();
             for (char** pair = (char**)attributesList->start; pair < (char**)attributesList->end; pair += 2)
