@@ -45,22 +45,6 @@ namespace Cyredor
     public struct CParseValidation { }
 
     public struct CTimeBomb { }
-
-    /// <summary>
-    /// Native string helpers.
-    /// </summary>
-    public static class Module1
-    {
-        /// <summary>
-        /// Gives the characters of a native string.
-        /// </summary>
-        /// <param name="value">a native null-terminated string</param>
-        /// <returns>its characters</returns>
-        public static unsafe char* rhstring(char* value)
-        {
-            return value;
-        }
-    }
 }
 
 namespace Cyredor.std

@@ -49,13 +49,13 @@ namespace Cyredor.SettingsFile
         /// <returns>an Cyredor::SettingsFile::Block</returns>
         static public unsafe Block Build(CSettingsFile.CTitleBlockMapping.CBlocks* blocks)
         {            
-            return new Block(new string(Module1.rhstring(blocks->blockname)),
-                             new string(Module1.rhstring(blocks->description)),
-                             new string(Module1.rhstring(blocks->papersize)),
-                             new string(Module1.rhstring(blocks->referenceframe)),
-                             new string(Module1.rhstring(blocks->mockborder)),
-                             new string(Module1.rhstring(blocks->revisionblock)),
-                             new string(Module1.rhstring(blocks->inputsource)));
+            return new Block(new string(blocks->blockname),
+                             new string(blocks->description),
+                             new string(blocks->papersize),
+                             new string(blocks->referenceframe),
+                             new string(blocks->mockborder),
+                             new string(blocks->revisionblock),
+                             new string(blocks->inputsource));
         }        
 
         [HandleProcessCorruptedStateExceptions]

@@ -55,10 +55,10 @@ namespace Cyredor.SettingsFile
 
             return new TitleBlocks(blocks,
                                    attributes,
-                                   new string(Module1.rhstring(mapping->incomingaddress)),
-                                   new string(Module1.rhstring(mapping->incomingnumber)),
-                                   new string(Module1.rhstring(mapping->incomingcategory)),
-                                   new string(Module1.rhstring(mapping->incominglayer)),
+                                   new string(mapping->incomingaddress),
+                                   new string(mapping->incomingnumber),
+                                   new string(mapping->incomingcategory),
+                                   new string(mapping->incominglayer),
                                    mapping->copyall != 0,
                                    mapping->keeppen != 0); 
         }
@@ -212,7 +212,7 @@ namespace Cyredor.SettingsFile
             SortedDictionary<String, String> attributes = new SortedDictionary<String, String>();
             for (char** pair = (char**)attributesList->start; pair < (char**)attributesList->end; pair += 2)
             {
-                attributes.Add(new string(Module1.rhstring(pair[0])), new string(Module1.rhstring(pair[1])));
+                attributes.Add(new string(pair[0]), new string(pair[1]));
             }
             return attributes;
         }
