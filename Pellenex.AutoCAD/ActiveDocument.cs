@@ -15,11 +15,8 @@ namespace Pellenex.AutoCAD
 
         public void SendCommand(string command)
         {
-            object[] params_Renamed = new object[1];
-            params_Renamed[0] = command;
-
             activeDocument.GetType().InvokeMember("SendCommand",
-                    BindingFlags.InvokeMethod, null, activeDocument, params_Renamed, CultureInfo.InvariantCulture);
+                    BindingFlags.InvokeMethod, null, activeDocument, new object[] { command }, CultureInfo.InvariantCulture);
         }
     }
 }
