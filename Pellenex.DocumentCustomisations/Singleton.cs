@@ -9,8 +9,8 @@ namespace Pellenex.DocumentCustomisations
 {
     public sealed class Singleton : IExtensionApplication, IDisposable
     {
-        Cyredor.StartupController asu;
-        Pellenex.CadStandards.StartupController ocsu;
+        Cyredor.StartupController cyredorStartupController;
+        Pellenex.CadStandards.StartupController cadStandardsStartupController;
         static Dictionary<string, List<string>> dockableWindowCommands = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         static HashSet<string> reloadPending = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
@@ -33,9 +33,9 @@ namespace Pellenex.DocumentCustomisations
         public void Initialize()
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string logHeader = "Pellenex Document Customisations";
-            asu = new Cyredor.StartupController(logHeader, assembly);
-            ocsu = new Pellenex.CadStandards.StartupController(logHeader, assembly);
+            string applicationName = "Pellenex Document Customisations";
+            cyredorStartupController = new Cyredor.StartupController(applicationName, assembly);
+            cadStandardsStartupController = new Pellenex.CadStandards.StartupController(applicationName, assembly);
             Application.DocumentManager.DocumentActivated += new DocumentCollectionEventHandler(DocumentWasActivated);
             Application.DocumentManager.DocumentCreated += new DocumentCollectionEventHandler(DocumentCreated);
             Application.DocumentManager.DocumentToBeDestroyed += new DocumentCollectionEventHandler(DocumentToBeDestroyed);
@@ -150,15 +150,15 @@ namespace Pellenex.DocumentCustomisations
         {
             if (disposing)
             {
-                if (ocsu != null)
+                if (cadStandardsStartupController != null)
                 {
-                    ocsu.Dispose();
-                    ocsu = null;
+                    cadStandardsStartupController.Dispose();
+                    cadStandardsStartupController = null;
                 }
-                if (asu != null)
+                if (cyredorStartupController != null)
                 {
-                    asu.Dispose();
-                    asu = null;
+                    cyredorStartupController.Dispose();
+                    cyredorStartupController = null;
                 }
             }
         }
