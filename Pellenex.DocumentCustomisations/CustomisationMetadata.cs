@@ -11,7 +11,7 @@ namespace Pellenex.DocumentCustomisations
         DateTime lastModified;
 
         static Dictionary<string, CustomisationMetadata> cache = new Dictionary<string, CustomisationMetadata>(StringComparer.OrdinalIgnoreCase);
-        static Dictionary<string, bool> invalidCache = invalidCache = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+        static Dictionary<string, bool> invalidCache = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
         public CustomisationMetadata(string fileName)
         {
