@@ -85,12 +85,12 @@ namespace Pellenex.CadStandards
             unsafe
             {
                 return new AutotextDefinition(
-                            new string((char*)CAutotextDefinition.GetName(autotext)),
-                            new string((char*)CAutotextDefinition.GetFile(autotext)),
-                            new string((char*)CAutotextDefinition.GetPreset(autotext)),
-                            new string((char*)CAutotextDefinition.GetSpace(autotext)),
-                            new string((char*)CAutotextDefinition.GetUse(autotext)),
-                            new string((char*)CAutotextDefinition.GetWhen(autotext)));
+                            new string(CAutotextDefinition.GetName(autotext)),
+                            new string(CAutotextDefinition.GetFile(autotext)),
+                            new string(CAutotextDefinition.GetPreset(autotext)),
+                            new string(CAutotextDefinition.GetSpace(autotext)),
+                            new string(CAutotextDefinition.GetUse(autotext)),
+                            new string(CAutotextDefinition.GetWhen(autotext)));
             }
         }
 

@@ -16,7 +16,7 @@ namespace Pellenex.CadStandards
         {
             unsafe
             {
-                return new AutotextDefinitions(new string((char*)definitions->m_Path));
+                return new AutotextDefinitions(new string(definitions->m_Path));
             }
         }
 
