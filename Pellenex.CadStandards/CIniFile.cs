@@ -52,9 +52,9 @@ namespace Pellenex.CadStandards
         private Sections m_Sections;
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool p)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
         {
-            if (p)
+            if (disposing)
             {
                 DeleteWrapper();
             }

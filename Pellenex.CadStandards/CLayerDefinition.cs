@@ -56,9 +56,9 @@ namespace Pellenex.CadStandards
         private string m_Definition;
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool p)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
         {
-            if (p)
+            if (disposing)
             {
                 DeleteWrapper();
             }

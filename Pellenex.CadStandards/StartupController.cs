@@ -69,9 +69,9 @@ namespace Pellenex.CadStandards
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected void Dispose([MarshalAs(UnmanagedType.U1)]bool p)
+        protected void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
         {
-            if (p)
+            if (disposing)
             {
                 this.Unload();
             }
