@@ -33,9 +33,9 @@ namespace ModuleShutdown
         private ModuleUninitializer()
         {
             // ensure we get informed about unloading appdomain
-            EventHandler _EventHandler = SingletonDomainUnload;
-            AppDomain.CurrentDomain.DomainUnload += _EventHandler;
-            AppDomain.CurrentDomain.ProcessExit += _EventHandler;
+            EventHandler handler = SingletonDomainUnload;
+            AppDomain.CurrentDomain.DomainUnload += handler;
+            AppDomain.CurrentDomain.ProcessExit += handler;
         }
 
         /// <summary>
@@ -78,21 +78,21 @@ namespace ModuleShutdown
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
                 Monitor.Enter(@lock, ref tookLock);
-                IEnumerator _Enumerator = GetEnumerator();
+                IEnumerator enumerator = GetEnumerator();
                 try
                 {
-                    while (_Enumerator.MoveNext())
+                    while (enumerator.MoveNext())
                     {
-                        EventHandler _EventHandler = (EventHandler)_Enumerator.Current;
-                        _EventHandler(source, arguments);
+                        EventHandler handler = (EventHandler)enumerator.Current;
+                        handler(source, arguments);
                     }
                 }
                 finally
                 {
-                    IDisposable _Dispose = _Enumerator as IDisposable;
-                    if (_Dispose != null)
+                    IDisposable disposable = enumerator as IDisposable;
+                    if (disposable != null)
                     {
-                        _Dispose.Dispose();
+                        disposable.Dispose();
                     }
                 }
             }
